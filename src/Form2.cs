@@ -111,7 +111,7 @@ namespace EC调试助手
                 {
                     strRSOC = DateTime.Now.ToString() + "\t状态错误     " + Environment.NewLine;
                 }
-                else if ((num4 & 3) == 3)
+                else if ((num4 & 1) == 1)
                 {
                     strRSOC = DateTime.Now.ToString() + "\tAC      \t\t" + sCurrentVoltage + "\t" + sRcapabity + "\t" + sFcapabity + "\t" + sRsoc + Environment.NewLine;
                 }

@@ -76,6 +76,11 @@ namespace EC调试助手.Tests
                 Tick(form);
                 Assert.Equal(rows + 2, Rows(form));
                 Assert.Contains("\tBattery \t11280mV\t5000mAH\t6000mAH\t73%", log.Text);
+
+                Ec(0x80, 1);
+                Ec(0x93, 72);
+                Tick(form);
+                Assert.Contains("\tAC      \t\t11280mV\t5000mAH\t6000mAH\t72%", log.Text);
             }
         }
 
