@@ -56,20 +56,20 @@ namespace EC调试助手
         {
             // Each register read is one full command handshake, so this tick performs thirteen
             // port transactions in sequence.
-            uint num3 = form1.EcReadByte(147);
-            sRsoc = num3 + "%";
-            byte num4 = form1.EcReadByte(128);
+            uint rsoc = form1.EcReadByte(147);
+            sRsoc = rsoc + "%";
+            byte powerState = form1.EcReadByte(128);
             // A power-state byte of 255 is treated as a failed read, matching the Ec_Read error
             // value, and is checked before the bit tests.
-            if (num4 == byte.MaxValue)
+            if (powerState == byte.MaxValue)
             {
                 sBatteryState = "0xFF";
             }
-            else if ((num4 & 1) == 1)
+            else if ((powerState & 1) == 1)
             {
                 sBatteryState = "AC";
             }
-            else if ((num4 & 2) == 2)
+            else if ((powerState & 2) == 2)
             {
                 sBatteryState = "battery";
             }
@@ -78,40 +78,40 @@ namespace EC调试助手
                 sBatteryState = "no battery";
             }
 
-            uint num = form1.EcReadByte(134);
-            uint num2 = form1.EcReadByte(135);
+            uint designVoltageLow = form1.EcReadByte(134);
+            uint designVoltageHigh = form1.EcReadByte(135);
             // Two-byte values are low byte then high byte; for example low 0x10 and high 0x2C give
             // 0x2C10 = 11280.
-            uint num5 = ((num2 & 0xFF) << 8) + num;
-            sDesignVoltage = num5 + "mV";
-            uint num6 = form1.EcReadByte(145);
-            uint num7 = form1.EcReadByte(146);
-            uint num8 = ((num7 & 0xFF) << 8) + num6;
-            sCurrentVoltage = num8 + "mV";
-            uint num9 = form1.EcReadByte(143);
-            uint num10 = form1.EcReadByte(144);
-            uint num11 = ((num10 & 0xFF) << 8) + num9;
-            sRcapabity = num11 + "mAH";
+            uint designVoltage = ((designVoltageHigh & 0xFF) << 8) + designVoltageLow;
+            sDesignVoltage = designVoltage + "mV";
+            uint currentVoltageLow = form1.EcReadByte(145);
+            uint currentVoltageHigh = form1.EcReadByte(146);
+            uint currentVoltage = ((currentVoltageHigh & 0xFF) << 8) + currentVoltageLow;
+            sCurrentVoltage = currentVoltage + "mV";
+            uint remainingCapacityLow = form1.EcReadByte(143);
+            uint remainingCapacityHigh = form1.EcReadByte(144);
+            uint remainingCapacity = ((remainingCapacityHigh & 0xFF) << 8) + remainingCapacityLow;
+            sRcapabity = remainingCapacity + "mAH";
 
-            uint num12 = form1.EcReadByte(136);
-            uint num13 = form1.EcReadByte(137);
-            uint num14 = ((num13 & 0xFF) << 8) + num12;
-            sFcapabity = num14 + "mAH";
+            uint fullCapacityLow = form1.EcReadByte(136);
+            uint fullCapacityHigh = form1.EcReadByte(137);
+            uint fullCapacity = ((fullCapacityHigh & 0xFF) << 8) + fullCapacityLow;
+            sFcapabity = fullCapacity + "mAH";
 
-            uint num15 = form1.EcReadByte(141);
-            uint num16 = form1.EcReadByte(142);
-            uint num17 = ((num16 & 0xFF) << 8) + num15;
-            sBatPresentRate = num17 + "mA";
+            uint presentRateLow = form1.EcReadByte(141);
+            uint presentRateHigh = form1.EcReadByte(142);
+            uint presentRate = ((presentRateHigh & 0xFF) << 8) + presentRateLow;
+            sBatPresentRate = presentRate + "mA";
 
             // Rows are appended only when the charge percentage changes; other fields may change
             // in between without being recorded.
-            if (Rsoc_Old != num3)
+            if (Rsoc_Old != rsoc)
             {
-                if (num4 == byte.MaxValue)
+                if (powerState == byte.MaxValue)
                 {
                     strRSOC = DateTime.Now.ToString() + "\t状态错误     " + Environment.NewLine;
                 }
-                else if ((num4 & 1) == 1)
+                else if ((powerState & 1) == 1)
                 {
                     strRSOC = DateTime.Now.ToString() + "\tAC      \t\t" + sCurrentVoltage + "\t" + sRcapabity + "\t" + sFcapabity + "\t" + sRsoc + Environment.NewLine;
                 }
@@ -123,7 +123,7 @@ namespace EC调试助手
                 richTextBox_BatteryLog.AppendText(strRSOC);
                 // Rsoc_Old starts at 0, so the first tick writes a row unless the percentage is
                 // already 0.
-                Rsoc_Old = num3;
+                Rsoc_Old = rsoc;
 
                 List<LogEntry> logEntries = new List<LogEntry>
                 {
