@@ -159,7 +159,7 @@ namespace EC调试助手
         {
         }
         //开始记录
-        private void button1_Click(object sender, EventArgs e)
+        private void button_StartLoggin_Click(object sender, EventArgs e)
         {
 
             Logging_enable = true;
@@ -202,7 +202,7 @@ namespace EC调试助手
             File.AppendAllText(path, loggin_start);
         }
         //结束记录
-        private void button2_Click(object sender, EventArgs e)
+        private void button_StopLogging_Click(object sender, EventArgs e)
         {
             Logging_enable = false;
             button_StopLogging.Enabled = false;
@@ -212,10 +212,10 @@ namespace EC调试助手
 
         private void Form2_Load(object sender, EventArgs e)
         {
-            string firstline1 = "     时间      \t\t" + "电源状态 \t" + "当前电压\t" + "剩余容量\t" + "满充容量\t" + "百分比" + Environment.NewLine;
-            string secondline = Environment.NewLine ?? "";
+            string firstline = "     时间      \t\t" + "电源状态 \t" + "当前电压\t" + "剩余容量\t" + "满充容量\t" + "百分比" + Environment.NewLine;
+            string secondline = Environment.NewLine;
             richTextBox_BatteryLog.ForeColor = Color.Black;
-            richTextBox_BatteryLog.AppendText(firstline1);
+            richTextBox_BatteryLog.AppendText(firstline);
             richTextBox_BatteryLog.AppendText(secondline);
         }
 
@@ -253,7 +253,7 @@ namespace EC调试助手
             this.button_StartLoggin.TabIndex = 2;
             this.button_StartLoggin.Text = "开始记录";
             this.button_StartLoggin.UseVisualStyleBackColor = true;
-            this.button_StartLoggin.Click += new System.EventHandler(button1_Click);
+            this.button_StartLoggin.Click += new System.EventHandler(button_StartLoggin_Click);
             this.button_StopLogging.Enabled = false;
             this.button_StopLogging.Font = new System.Drawing.Font("微软雅黑", 10.5F, FontStyle.Bold, GraphicsUnit.Point, 134);
             this.button_StopLogging.Location = new System.Drawing.Point(330, 412);
@@ -262,7 +262,7 @@ namespace EC调试助手
             this.button_StopLogging.TabIndex = 3;
             this.button_StopLogging.Text = "停止记录";
             this.button_StopLogging.UseVisualStyleBackColor = true;
-            this.button_StopLogging.Click += new System.EventHandler(button2_Click);
+            this.button_StopLogging.Click += new System.EventHandler(button_StopLogging_Click);
             this.timer1.Enabled = true;
             this.timer1.Interval = 1000;
             this.timer1.Tick += new System.EventHandler(timer1_Tick);
