@@ -25,29 +25,29 @@ namespace EC调试助手
         {
             // Status polling gives up after 1000 reads and carries on regardless, so a stuck
             // controller produces a garbage byte rather than a hang.
-            int num = 2;
-            int num2 = 0;
+            int status = 2;
+            int tries = 0;
             do
             {
                 // Bit 1 of the status port set means the controller has not yet consumed the last
                 // byte; writing before it clears can lose that byte.
-                num = (Inp32(EcCommand) & 2);
-                num2++;
+                status = (Inp32(EcCommand) & 2);
+                tries++;
             }
-            while (num == 2 && num2 < (long)1000);
+            while (status == 2 && tries < OEMEC_TIME_OUT);
         }
 
-        private void WaitECOutPutBufferEmpty(uint EcCommand)
+        private void WaitECOutputBufferFull(uint EcCommand)
         {
-            int num = 2;
-            int num2 = 0;
+            int status = 2;
+            int tries = 0;
             do
             {
                 // Bit 0 set means a data byte is ready; the loop runs while it is still clear.
-                num = (Inp32(EcCommand) & 1);
-                num2++;
+                status = (Inp32(EcCommand) & 1);
+                tries++;
             }
-            while (num == 0 && num2 < (long)1000);
+            while (status == 0 && tries < OEMEC_TIME_OUT);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace EC调试助手
                 Out32(EcCommand, 128u);
                 WaitECInputBufferEmpty(EcCommand);
                 Out32(EcData, Address);
-                WaitECOutPutBufferEmpty(EcCommand);
+                WaitECOutputBufferFull(EcCommand);
                 return Inp32(EcData);
             }
             catch (Exception ex)
@@ -82,7 +82,7 @@ namespace EC调试助手
                 WaitECInputBufferEmpty(EcCommand);
                 // Command 129 starts a write: address first, then value, each only after the input
                 // buffer drains.
-                Out32(EcCommand, 129u);
+                Out32(EcCommand, (uint)EC_COMMAND_WRITE);
                 WaitECInputBufferEmpty(EcCommand);
                 Out32(EcData, PortAddress);
                 WaitECInputBufferEmpty(EcCommand);
